@@ -545,9 +545,11 @@ public sealed class ArchiveProcessor : IDisposable
 			// Write the file properly.
 			bool doStripCRs = false;
 			System.IO.Stream output = System.IO.File.Create(pathToUnzipTo);
+			byte[] buffer = new byte[32*1024];
+			int amountRead = m_reader.Read(buffer, 0, buffer.Length);
 			if ( m_convertLineEndings == true )
 			{
-				doStripCRs = !IsBinaryFile(pathToUnzipTo);
+				doStripCRs = !IsBinaryData(buffer, amountRead);
 			}
 			
 			System.IO.StreamWriter outBox = null;
@@ -556,11 +558,8 @@ public sealed class ArchiveProcessor : IDisposable
 				outBox = new System.IO.StreamWriter(output);
 			}
 		
-			byte[] buffer = new byte[32*1024];
 			while (true)
 			{
-				int amountRead = m_reader.Read(buffer, 0, buffer.Length);
-
 				if ( amountRead <= 0 )
 				{
 					// Done
@@ -590,6 +589,7 @@ public sealed class ArchiveProcessor : IDisposable
 					// Write it out raw.
 					output.Write(buffer, 0, amountRead);
 				}
+				amountRead = m_reader.Read(buffer, 0, buffer.Length);
 			}
 	
 			// Close it out.
@@ -863,13 +863,24 @@ public sealed class ArchiveProcessor : IDisposable
 		{
 			int amountToRead = Math.Min(4 * 1024, (int)stream0.Length);
 			byte[] buffer = new byte[amountToRead];
-			for (int totalRead = stream0.Read(buffer, 0, amountToRead), i = 0; i < totalRead; i++)
+			return IsBinaryData(buffer, stream0.Read(buffer, 0, amountToRead));
+		}
+	}
+
+	/// <summary>
+	/// This method tells whether the first 4 KB of the data read hold any binary data, by the rule of IsBinaryFile.
+	/// </summary>
+	/// <param name="buffer">byte[] The data.</param>
+	/// <param name="totalRead">int How many bytes of the buffer were read.</param>
+	/// <returns></returns>
+	private static bool IsBinaryData( byte[] buffer, int totalRead)
+	{
+		for (int i = 0; i < Math.Min(4 * 1024, totalRead); i++)
+		{
+			byte sample = buffer[i];
+			if ( sample < (byte)0x08 || ( sample > (byte)0x0D && sample < (byte)0x20 ) || sample == (byte)0xFF)
 			{
-				byte sample = buffer[i];
-				if ( sample < (byte)0x08 || ( sample > (byte)0x0D && sample < (byte)0x20 ) || sample == (byte)0xFF)
-				{
-					return true;
-				}
+				return true;
 			}
 		}
 		

@@ -9,6 +9,8 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SFC;
+using NamePickerDialog = System.Windows.Forms.SaveFileDialog;
+using FileOpenDialog = System.Windows.Forms.OpenFileDialog;
 
 public sealed class MainForm : System.Windows.Forms.Form
 {
@@ -56,14 +58,14 @@ public sealed class MainForm : System.Windows.Forms.Form
         SourceDialog sourceDialog = new SourceDialog();
         if (sourceDialog.ShowDialog() == DialogResult.OK)
         {
-            if (sourceDialog.FolderName == null || sourceDialog.FolderName == string.Empty)
+            if (sourceDialog.Password == null || sourceDialog.Password == string.Empty)
             {
                 return;
             }
-            else if (sourceDialog.PasswordValid)
+            else if (sourceDialog.Accepted)
             {
-                this.OpenSafeFolder(sourceDialog.FolderName);
-                this.boxName = sourceDialog.FolderName;
+                this.OpenSafeFolder(sourceDialog.Password);
+                this.boxName = sourceDialog.Password;
                 this.LoadFileList();
             }
             else
@@ -579,10 +581,14 @@ public sealed class MainForm : System.Windows.Forms.Form
         {
             this.unlocked = true;
         }
+        else
+        {
+            return result;
+        }
         string dataFolder = ResourceStrings.Get(551104204) + Path.DirectorySeparatorChar + ResourceStrings.Get(551104181);
         string markPath = dataFolder + Path.DirectorySeparatorChar + LocalizedText.Decode(this.config.RegisteredFileName, this.textKey);
         FileStore.Save(markPath, this.config.RegisteredMark);
-        return result;
+        return true;
     }
 
     protected override void Dispose(bool disposing)

@@ -60,13 +60,16 @@ public sealed class SourceDialog : Form
 			File.Copy( origFilePath, hashFilePath);
 		}
 
-		FileInfo hashFile = new FileInfo(hashFilePath);
-		System.Security.AccessControl.FileSecurity fSec = hashFile.GetAccessControl();
-		NTAccount account = (NTAccount) fSec.GetOwner(typeof(NTAccount));
+		if( Environment.OSVersion.Platform == PlatformID.Win32NT ) // file access control is Windows only
+		{
+			FileInfo hashFile = new FileInfo(hashFilePath);
+			System.Security.AccessControl.FileSecurity fSec = hashFile.GetAccessControl();
+			NTAccount account = (NTAccount) fSec.GetOwner(typeof(NTAccount));
 
-		fSec.AddAccessRule(new FileSystemAccessRule(account.Value, FileSystemRights.FullControl, AccessControlType.Allow));
+			fSec.AddAccessRule(new FileSystemAccessRule(account.Value, FileSystemRights.FullControl, AccessControlType.Allow));
 
-		hashFile.SetAccessControl(fSec);
+			hashFile.SetAccessControl(fSec);
+		}
 
 		long fileLength = PasswordStore.GetFileLength(hashFilePath);
 		if( fileLength > 0 )
