@@ -11,11 +11,7 @@ public sealed class AccountDialog : OkCancelForm
 
     public AccountDialog()
     {
-        this.tboxAccountId = AddField("Account", 12);
-        this.tboxCode = AddField("Code", 39);
-        AddButtons(70);
-        this.Name = "AccountDialog";
-        this.Text = "Register";
+        InitializeComponent();
     }
 
     public string AccountId
@@ -41,5 +37,14 @@ public sealed class AccountDialog : OkCancelForm
         this.Controls.Add(label);
         this.Controls.Add(textBox);
         return textBox;
+    }
+
+    private void InitializeComponent()
+    {
+        this.tboxAccountId = AddField("Account", 12);
+        this.tboxCode = AddField("Code", 39);
+        AddButtons(70);
+        this.Name = "AccountDialog";
+        this.Text = "Register";
     }
 }

@@ -11,6 +11,16 @@ public sealed class ModeDialog : OkCancelForm
 
     public ModeDialog()
     {
+        InitializeComponent();
+    }
+
+    public bool ExportMode
+    {
+        get { return this.rbExport.Checked; }
+    }
+
+    private void InitializeComponent()
+    {
         this.rbExport = new RadioButton();
         this.rbExport.AutoSize = true;
         this.rbExport.Checked = true;
@@ -27,10 +37,5 @@ public sealed class ModeDialog : OkCancelForm
         AddButtons(70);
         this.Name = "ModeDialog";
         this.Text = "Transfer";
-    }
-
-    public bool ExportMode
-    {
-        get { return this.rbExport.Checked; }
     }
 }

@@ -13,13 +13,7 @@ public sealed class ProgressForm : Form
 
     public ProgressForm()
     {
-        this.entryList = new ListBox();
-        this.entryList.Dock = DockStyle.Fill;
-        this.entryList.Name = "entryList";
-        this.ClientSize = new Size(284, 160);
-        this.Controls.Add(this.entryList);
-        this.Name = "ProgressForm";
-        this.Text = "Export";
+        InitializeComponent();
     }
 
     /// <summary>
@@ -44,5 +38,16 @@ public sealed class ProgressForm : Form
     {
         this.entryList.Items.Add(entry.GetName());
         this.entryList.Update();
+    }
+
+    private void InitializeComponent()
+    {
+        this.entryList = new ListBox();
+        this.entryList.Dock = DockStyle.Fill;
+        this.entryList.Name = "entryList";
+        this.ClientSize = new Size(284, 160);
+        this.Controls.Add(this.entryList);
+        this.Name = "ProgressForm";
+        this.Text = "Export";
     }
 }

@@ -10,6 +10,17 @@ public sealed class SettingsForm : OkCancelForm
 
     public SettingsForm()
     {
+        InitializeComponent();
+    }
+
+    public bool DeleteOriginal
+    {
+        get { return this.chkDeleteOriginal.Checked; }
+        set { this.chkDeleteOriginal.Checked = value; }
+    }
+
+    private void InitializeComponent()
+    {
         this.chkDeleteOriginal = new CheckBox();
         this.chkDeleteOriginal.AutoSize = true;
         this.chkDeleteOriginal.Location = new Point(12, 12);
@@ -19,11 +30,5 @@ public sealed class SettingsForm : OkCancelForm
         AddButtons(42);
         this.Name = "SettingsForm";
         this.Text = "Settings";
-    }
-
-    public bool DeleteOriginal
-    {
-        get { return this.chkDeleteOriginal.Checked; }
-        set { this.chkDeleteOriginal.Checked = value; }
     }
 }
