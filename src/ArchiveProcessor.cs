@@ -574,7 +574,8 @@ public sealed class ArchiveProcessor : IDisposable
 					{
 						if (buffer[i] == 0x0a /*'\n'*/ )
 						{
-							string temp = System.Text.Encoding.ASCII.GetString(buffer, start, i - start);
+							int end = ( i > start && buffer[i - 1] == 0x0d /*'\r'*/ ) ? i - 1 : i;
+							string temp = System.Text.Encoding.ASCII.GetString(buffer, start, end - start);
 							outBox.WriteLine(temp);
 							start = i + 1;
 						}
@@ -701,7 +702,7 @@ public sealed class ArchiveProcessor : IDisposable
 			{
 				if ( outEntry.GetName().StartsWith( m_stripPrefix) )
 				{
-					rootStripped = outEntry.GetName().Substring(m_stripPrefix.Length + 1);
+					rootStripped = outEntry.GetName().Substring(Math.Min(m_stripPrefix.Length + 1, outEntry.GetName().Length));
 				}
 			}
 			

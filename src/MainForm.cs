@@ -60,12 +60,13 @@ public sealed class MainForm : System.Windows.Forms.Form
         {
             if (sourceDialog.Password == null || sourceDialog.Password == string.Empty)
             {
+                this.closeTimer.Enabled = true;
                 return;
             }
             else if (sourceDialog.Accepted)
             {
                 this.OpenSafeFolder(sourceDialog.Password);
-                this.boxName = sourceDialog.Password;
+                this.boxName = sourceDialog.Key;
                 this.LoadFileList();
             }
             else
@@ -183,6 +184,10 @@ public sealed class MainForm : System.Windows.Forms.Form
                 {
                     System.Threading.Thread.Sleep(100);
                 }
+                if (this.working)
+                {
+                    return; // the encryption failed, so the original stays
+                }
                 FileInfo fileInfo = new FileInfo(source);
                 if ((fileInfo.Attributes & FileAttributes.Directory) != 0)
                 {
@@ -194,8 +199,9 @@ public sealed class MainForm : System.Windows.Forms.Form
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            MessageBox.Show(ResourceStrings.Get(551098246) + ex.ToString());
         }
         finally
         {
@@ -244,7 +250,7 @@ public sealed class MainForm : System.Windows.Forms.Form
 
     private void StartDecrypt(string file)
     {
-        string key = TextHasher.Hash(this.boxName).Substring(0, 8);
+        string key = TextHasher.Hash(this.boxName);
         FileJob job = default(FileJob);
         job.Key = CryptoHelper.Encrypt(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(key));
         job.FilePath = file;
@@ -268,7 +274,7 @@ public sealed class MainForm : System.Windows.Forms.Form
 
     private void StartEncrypt(string file, string encryptedFile)
     {
-        string key = TextHasher.Hash(this.boxName).Substring(0, 8);
+        string key = TextHasher.Hash(this.boxName);
         FileJob job = default(FileJob);
         job.Key = CryptoHelper.Encrypt(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(key));
         job.FilePath = file;
@@ -282,10 +288,13 @@ public sealed class MainForm : System.Windows.Forms.Form
     private void EncryptWorker(object state)
     {
         FileJob job = (FileJob)state;
-        FileStream input = new FileStream(job.FilePath, FileMode.Open, FileAccess.Read);
-        FileStream output = new FileStream(job.FilePath + CryptoHelper.EncryptedExtension, FileMode.Create, FileAccess.Write);
+        FileStream input = null;
+        FileStream output = null;
         try
         {
+            input = new FileStream(job.FilePath, FileMode.Open, FileAccess.Read);
+            output = new FileStream(job.FilePath + CryptoHelper.EncryptedExtension, FileMode.Create, FileAccess.Write);
+            long position = 0L;
             FileAESEnc.DecHashStruct header = default(FileAESEnc.DecHashStruct);
             int headerSize = Marshal.SizeOf(typeof(FileAESEnc.DecHashStruct));
             long outputPosition = (long)headerSize;
@@ -295,10 +304,10 @@ public sealed class MainForm : System.Windows.Forms.Form
             Random random = new Random((int)(ticks & 4294967295L) | (int)(ticks >> 32));
             do
             {
-                input.Position = this.position;
+                input.Position = position;
                 output.Position = outputPosition;
                 int read = input.Read(buffer, 0, random.Next(1048576, 16777216));
-                this.position += (long)read;
+                position += (long)read;
                 FileAESEnc.EncStruct chunkHeader = default(FileAESEnc.EncStruct);
                 byte[] salt;
                 byte[] encrypted = CryptoHelper.Encrypt(buffer, read, job.Key, out salt);
@@ -312,12 +321,13 @@ public sealed class MainForm : System.Windows.Forms.Form
                 output.Write(encrypted, 0, encrypted.Length);
                 outputPosition += (long)encrypted.Length;
             }
-            while (this.position < input.Length);
+            while (position < input.Length);
             sha512Managed.TransformFinalBlock(buffer, 0, 0);
             header.AllHashCode = Convert.ToBase64String(CryptoHelper.Encrypt(sha512Managed.Hash, job.Key));
             output.Position = 0L;
             output.Write(CryptoHelper.ToBytes(header), 0, headerSize);
             output.Flush();
+            this.working = false;
         }
         catch (Exception ex)
         {
@@ -325,8 +335,14 @@ public sealed class MainForm : System.Windows.Forms.Form
         }
         finally
         {
-            input.Close();
-            output.Close();
+            if (input != null)
+            {
+                input.Close();
+            }
+            if (output != null)
+            {
+                output.Close();
+            }
             File.Delete(job.FilePath);
             this.encryptDone = true;
         }
@@ -339,17 +355,19 @@ public sealed class MainForm : System.Windows.Forms.Form
     private void DecryptWorker(object state)
     {
         FileJob job = (FileJob)state;
-        FileStream input = new FileStream(job.FilePath, FileMode.Open, FileAccess.Read);
+        FileStream input = null;
         string target = Path.GetDirectoryName(job.FilePath) + ResourceStrings.Get(551106647) + Path.GetFileNameWithoutExtension(job.FilePath);
-        FileStream output = new FileStream(target, FileMode.Create, FileAccess.Write);
+        FileStream output = null;
         try
         {
+            input = new FileStream(job.FilePath, FileMode.Open, FileAccess.Read);
+            output = new FileStream(target, FileMode.Create, FileAccess.Write);
             long outputPosition = 0L;
             int headerSize = Marshal.SizeOf(typeof(FileAESEnc.DecHashStruct));
             byte[] headerBytes = new byte[headerSize];
             input.Position = 0L;
             input.Read(headerBytes, 0, headerSize);
-            this.position = (long)headerSize;
+            long position = (long)headerSize;
             FileAESEnc.DecHashStruct header = (FileAESEnc.DecHashStruct)CryptoHelper.FromBytes(headerBytes, typeof(FileAESEnc.DecHashStruct));
             byte[] expectedHash;
             try
@@ -360,16 +378,16 @@ public sealed class MainForm : System.Windows.Forms.Form
             {
                 input.Close();
                 output.Close();
-                return;
+                throw;
             }
             SHA512Managed sha512Managed = new SHA512Managed();
             int chunkHeaderSize = Marshal.SizeOf(typeof(FileAESEnc.EncStruct));
             byte[] chunkHeaderBytes = new byte[chunkHeaderSize];
             do
             {
-                input.Position = this.position;
+                input.Position = position;
                 int read = input.Read(chunkHeaderBytes, 0, chunkHeaderSize);
-                this.position += (long)read;
+                position += (long)read;
                 FileAESEnc.EncStruct chunkHeader;
                 try
                 {
@@ -379,12 +397,12 @@ public sealed class MainForm : System.Windows.Forms.Form
                 {
                     input.Close();
                     output.Close();
-                    return;
+                    throw;
                 }
                 byte[] salt = Convert.FromBase64String(chunkHeader.Encsalt);
                 byte[] encrypted = new byte[chunkHeader.EncLength];
                 read = input.Read(encrypted, 0, chunkHeader.EncLength);
-                this.position += (long)read;
+                position += (long)read;
                 byte[] decrypted;
                 try
                 {
@@ -394,14 +412,14 @@ public sealed class MainForm : System.Windows.Forms.Form
                 {
                     input.Close();
                     output.Close();
-                    return;
+                    throw;
                 }
                 output.Position = outputPosition;
                 output.Write(decrypted, 0, decrypted.Length);
                 outputPosition += (long)decrypted.Length;
                 sha512Managed.TransformBlock(decrypted, 0, decrypted.Length, decrypted, 0);
             }
-            while (this.position < input.Length);
+            while (position < input.Length);
             output.Flush();
             sha512Managed.TransformFinalBlock(chunkHeaderBytes, 0, 0);
             CryptoHelper.CompareHashes(sha512Managed.Hash, expectedHash);
@@ -412,8 +430,14 @@ public sealed class MainForm : System.Windows.Forms.Form
         }
         finally
         {
-            input.Close();
-            output.Close();
+            if (input != null)
+            {
+                input.Close();
+            }
+            if (output != null)
+            {
+                output.Close();
+            }
             FileVerifier fileVerifier = new FileVerifier();
             fileVerifier.Verify(target, true);
             this.decryptDone = true;

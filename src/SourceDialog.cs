@@ -24,6 +24,8 @@ public sealed class SourceDialog : Form
 
 	public string Password = string.Empty;
 
+	public string Key = string.Empty; // what the files' key is made from; unlike Password, it isn't kept on disk.
+
 	string hashFilePath;
 
 	public bool Accepted;
@@ -105,6 +107,7 @@ public sealed class SourceDialog : Form
 
 		// set the password.
 		string password = tboxPassword.Text.Trim();
+		Key = password;
 		password = HashCalculator.ComputeHash( TextHasher.ComputeMd5Hex(password));
 		if( PasswordStore.Verify(hashFilePath, password))
 		{

@@ -46,6 +46,9 @@ public sealed class ArchiveTests : ProgramTest
         Read("a.tar", processor => { processor.SetTextConversion(true); processor.ExtractTo("out"); });
         Assert.Equal("a\nb\n", File.ReadAllText(Path.Combine("out", "folder", "text.txt")));
         Assert.Equal(binary, File.ReadAllBytes(Path.Combine("out", "folder", "inner", "binary.dat")));
+        Write("b.tar", processor => processor.SetStripPrefix(Path.Combine("in", "folder")), ArchiveEntry.FromPath(Path.Combine("in", "folder")));
+        Read("b.tar", processor => processor.ExtractTo("root"));
+        Assert.Equal(binary, File.ReadAllBytes(Path.Combine("root", "inner", "binary.dat")));
     }
 
     [Fact]

@@ -20,6 +20,8 @@ public abstract class ProgramTest : IDisposable
     {
         Directory.CreateDirectory(Folder);
         Environment.CurrentDirectory = Folder;
+        // Mono's file dialogs open in the desktop folder and complain when a new machine has none.
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
     }
 
     public void Dispose()
@@ -89,6 +91,11 @@ public abstract class ProgramTest : IDisposable
         return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
     }
 
+    protected static void Set(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
     protected static object Call(object target, string name, params object[] args)
     {
         return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
@@ -112,7 +119,7 @@ public abstract class ProgramTest : IDisposable
 
     protected static void Decrypt(MainForm form, string path)
     {
-        form.GetType().GetField("decryptDone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, false);
+        Set(form, "decryptDone", false);
         Call(form, "StartDecrypt", path);
         Wait(() => Get<bool>(form, "decryptDone"));
     }

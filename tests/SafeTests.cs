@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -37,18 +38,67 @@ public sealed class SafeTests : ProgramTest
     }
 
     [Fact]
-    public void EncryptedFileChangedByOneByteIsReportedAsAnError()
+    public void TwoDropsInQuickSuccessionBothDecryptToTheirOwnBytes()
     {
+        byte[] big = new byte[20000000];
+        new Random(8).NextBytes(big);
+        File.WriteAllBytes("big.bin", big);
+        File.WriteAllBytes("data.bin", data);
+        using (MainForm form = Start("secret"))
+        {
+            using (new Dialogs(Ok(dialog => ((CheckBox)dialog.Controls["chkDeleteOriginal"]).Checked = false)))
+            {
+                Call(form, "settingsButton_Click", form, null);
+            }
+            Drop(form, "big.bin");
+            Drop(form, "data.bin");
+            Wait(() => Directory.GetFiles(SafeFolder("secret")).All(file => file.EndsWith(CryptoHelper.EncryptedExtension)));
+            ListView.ListViewItemCollection items = Get<ListView>(form, "fileList").Items;
+            Assert.Equal(big, Decrypt(form, items[0]));
+            Assert.Equal(data, Decrypt(form, items[1]));
+        }
+    }
+
+    [Fact]
+    public void FailedEncryptionIsReportedAndKeepsTheOriginal()
+    {
+        File.WriteAllBytes("data.bin", data);
         using (MainForm form = Start("secret"))
         using (Dialogs dialogs = new Dialogs())
         {
-            Drop(form, Path.Combine(Folder, "drop", "data.bin"));
+            Directory.CreateDirectory(Path.Combine(SafeFolder("secret"), "data.bin" + ResourceStrings.Get(551098303) + CryptoHelper.EncryptedExtension));
+            // The drop waits for the encryption, whose error message is closed by this thread's dialogs.
+            Thread drop = new Thread(() => Drop(form, "data.bin")) { IsBackground = true };
+            drop.Start();
+            Wait(() => !drop.IsAlive);
+            Assert.StartsWith(ResourceStrings.Get(551098246), Assert.Single(dialogs.Messages));
+            Assert.Equal(data, File.ReadAllBytes("data.bin"));
+        }
+    }
+
+    [Fact]
+    public void DecryptingIntoABlockedPathAChangedFileOrWithAKeyFromTheFolderNameIsReportedAsAnError()
+    {
+        File.WriteAllBytes("data.bin", data);
+        using (MainForm form = Start("secret"))
+        using (Dialogs dialogs = new Dialogs())
+        {
+            Drop(form, "data.bin");
             string encrypted = Get<ListView>(form, "fileList").Items[0].Tag.ToString();
+            string blocked = Path.GetDirectoryName(encrypted) + ResourceStrings.Get(551106647) + Path.GetFileNameWithoutExtension(encrypted);
+            Directory.CreateDirectory(blocked);
+            Decrypt(form, encrypted);
+            Directory.Delete(blocked);
             byte[] bytes = File.ReadAllBytes(encrypted);
             bytes[bytes.Length / 2] ^= 1;
             File.WriteAllBytes(encrypted, bytes);
             Decrypt(form, encrypted);
-            Assert.StartsWith(ResourceStrings.Get(551098246), Assert.Single(dialogs.Messages));
+            bytes[bytes.Length / 2] ^= 1;
+            File.WriteAllBytes(encrypted, bytes);
+            Set(form, "boxName", Path.GetFileName(SafeFolder("secret")));
+            Decrypt(form, encrypted);
+            Assert.Equal(3, dialogs.Messages.Count);
+            Assert.All(dialogs.Messages, message => Assert.StartsWith(ResourceStrings.Get(551098246), message));
         }
     }
 

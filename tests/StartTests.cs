@@ -21,6 +21,16 @@ public sealed class StartTests : ProgramTest
     }
 
     [Fact]
+    public void ClosingThePasswordDialogEndsTheProgram()
+    {
+        using (Dialogs dialogs = new Dialogs(dialog => dialog.Close()))
+        using (MainForm form = Start(dialogs))
+        {
+            Assert.True(Get<Timer>(form, "closeTimer").Enabled);
+        }
+    }
+
+    [Fact]
     public void LaterStartRefusesAWrongPasswordAndListsTheSameSafe()
     {
         Start("secret").Dispose();
