@@ -9,8 +9,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SFC;
-using NamePickerDialog = System.Windows.Forms.SaveFileDialog;
-using FileOpenDialog = System.Windows.Forms.OpenFileDialog;
 
 public sealed class MainForm : System.Windows.Forms.Form
 {
@@ -497,10 +495,10 @@ public sealed class MainForm : System.Windows.Forms.Form
                         MessageBox.Show(LocalizedText.Decode(this.config.EmptyFolderText, this.textKey));
                         return;
                     }
-                    NamePickerDialog namePickerDialog = new NamePickerDialog();
-                    if (namePickerDialog.ShowDialog() == DialogResult.OK)
+                    SaveFileDialog saveFileDialog = new SaveFileDialog();
+                    if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
-                        string fileName = namePickerDialog.FileName;
+                        string fileName = saveFileDialog.FileName;
                         ProgressForm progressForm = new ProgressForm();
                         progressForm.SourceFolder = this.safeFolder;
                         progressForm.TargetName = fileName;
@@ -520,10 +518,10 @@ public sealed class MainForm : System.Windows.Forms.Form
             }
             else
             {
-                FileOpenDialog fileOpenDialog = new FileOpenDialog();
-                if (fileOpenDialog.ShowDialog() == DialogResult.OK && fileOpenDialog.FileName != string.Empty)
+                OpenFileDialog openFileDialog = new OpenFileDialog();
+                if (openFileDialog.ShowDialog() == DialogResult.OK && openFileDialog.FileName != string.Empty)
                 {
-                    this.importFile = fileOpenDialog.FileName;
+                    this.importFile = openFileDialog.FileName;
                     string copiedFile = this.safeFolder + Path.DirectorySeparatorChar + Path.GetFileName(this.importFile);
                     File.Copy(this.importFile, copiedFile);
                     FileVerifier fileVerifier = new FileVerifier();
