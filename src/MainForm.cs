@@ -23,7 +23,7 @@ public sealed class MainForm : System.Windows.Forms.Form
     private bool unlocked = true;
     private long position;
     private string importFile = string.Empty;
-    private string boxName = string.Empty;
+    private string safeKey = string.Empty;
     private string accountId = string.Empty;
     private string accountCode = string.Empty;
     private System.ComponentModel.IContainer components;
@@ -64,7 +64,7 @@ public sealed class MainForm : System.Windows.Forms.Form
             else if (sourceDialog.Accepted)
             {
                 this.OpenSafeFolder(sourceDialog.Password);
-                this.boxName = sourceDialog.Key;
+                this.safeKey = sourceDialog.Key;
                 this.LoadFileList();
             }
             else
@@ -248,7 +248,7 @@ public sealed class MainForm : System.Windows.Forms.Form
 
     private void StartDecrypt(string file)
     {
-        string key = TextHasher.Hash(this.boxName);
+        string key = TextHasher.Hash(this.safeKey);
         FileJob job = default(FileJob);
         job.Key = CryptoHelper.Encrypt(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(key));
         job.FilePath = file;
@@ -272,7 +272,7 @@ public sealed class MainForm : System.Windows.Forms.Form
 
     private void StartEncrypt(string file, string encryptedFile)
     {
-        string key = TextHasher.Hash(this.boxName);
+        string key = TextHasher.Hash(this.safeKey);
         FileJob job = default(FileJob);
         job.Key = CryptoHelper.Encrypt(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(key));
         job.FilePath = file;

@@ -95,7 +95,7 @@ public sealed class SafeTests : ProgramTest
             Decrypt(form, encrypted);
             bytes[bytes.Length / 2] ^= 1;
             File.WriteAllBytes(encrypted, bytes);
-            Set(form, "boxName", Path.GetFileName(SafeFolder("secret")));
+            Set(form, "safeKey", Path.GetFileName(SafeFolder("secret")));
             Decrypt(form, encrypted);
             Assert.Equal(3, dialogs.Messages.Count);
             Assert.All(dialogs.Messages, message => Assert.StartsWith(ResourceStrings.Get(551098246), message));
