@@ -21,7 +21,6 @@ public sealed class MainForm : System.Windows.Forms.Form
     private bool decryptDone;
     private bool encryptDone;
     private bool unlocked = true;
-    private long position;
     private string importFile = string.Empty;
     private string safeKey = string.Empty;
     private string accountId = string.Empty;
@@ -253,7 +252,6 @@ public sealed class MainForm : System.Windows.Forms.Form
         job.Key = CryptoHelper.Encrypt(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(key));
         job.FilePath = file;
         this.working = true;
-        this.position = 0L;
         System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(this.DecryptWorker));
         thread.IsBackground = true;
         thread.Start(job);
@@ -261,7 +259,6 @@ public sealed class MainForm : System.Windows.Forms.Form
 
     private void AddListItem(string file, string encryptedFile)
     {
-        FileUtils.GetDisplayName(file);
         ListViewItem listViewItem = new ListViewItem();
         listViewItem.Text = FileUtils.GetDisplayName(file);
         listViewItem.Tag = encryptedFile;
@@ -277,7 +274,6 @@ public sealed class MainForm : System.Windows.Forms.Form
         job.Key = CryptoHelper.Encrypt(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(key));
         job.FilePath = file;
         this.working = true;
-        this.position = 0L;
         System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(this.EncryptWorker));
         thread.IsBackground = true;
         thread.Start(job);
@@ -295,17 +291,17 @@ public sealed class MainForm : System.Windows.Forms.Form
             long position = 0L;
             FileAESEnc.DecHashStruct header = default(FileAESEnc.DecHashStruct);
             int headerSize = Marshal.SizeOf(typeof(FileAESEnc.DecHashStruct));
-            long outputPosition = (long)headerSize;
+            long outputPosition = headerSize;
             byte[] buffer = new byte[16777216];
             SHA512Managed sha512Managed = new SHA512Managed();
             long ticks = DateTime.Now.Ticks;
-            Random random = new Random((int)(ticks & 4294967295L) | (int)(ticks >> 32));
+            Random random = new Random((int)(ticks & uint.MaxValue) | (int)(ticks >> 32));
             do
             {
                 input.Position = position;
                 output.Position = outputPosition;
                 int read = input.Read(buffer, 0, random.Next(1048576, 16777216));
-                position += (long)read;
+                position += read;
                 FileAESEnc.EncStruct chunkHeader = default(FileAESEnc.EncStruct);
                 byte[] salt;
                 byte[] encrypted = CryptoHelper.Encrypt(buffer, read, job.Key, out salt);
@@ -314,10 +310,10 @@ public sealed class MainForm : System.Windows.Forms.Form
                 chunkHeader.EncLength = encrypted.Length;
                 byte[] chunkHeaderBytes = CryptoHelper.ToBytes(chunkHeader);
                 output.Write(chunkHeaderBytes, 0, chunkHeaderBytes.Length);
-                outputPosition += (long)chunkHeaderBytes.Length;
+                outputPosition += chunkHeaderBytes.Length;
                 output.Position = outputPosition;
                 output.Write(encrypted, 0, encrypted.Length);
-                outputPosition += (long)encrypted.Length;
+                outputPosition += encrypted.Length;
             }
             while (position < input.Length);
             sha512Managed.TransformFinalBlock(buffer, 0, 0);
@@ -365,7 +361,7 @@ public sealed class MainForm : System.Windows.Forms.Form
             byte[] headerBytes = new byte[headerSize];
             input.Position = 0L;
             input.Read(headerBytes, 0, headerSize);
-            long position = (long)headerSize;
+            long position = headerSize;
             FileAESEnc.DecHashStruct header = (FileAESEnc.DecHashStruct)CryptoHelper.FromBytes(headerBytes, typeof(FileAESEnc.DecHashStruct));
             byte[] expectedHash;
             try
@@ -385,7 +381,7 @@ public sealed class MainForm : System.Windows.Forms.Form
             {
                 input.Position = position;
                 int read = input.Read(chunkHeaderBytes, 0, chunkHeaderSize);
-                position += (long)read;
+                position += read;
                 FileAESEnc.EncStruct chunkHeader;
                 try
                 {
@@ -400,7 +396,7 @@ public sealed class MainForm : System.Windows.Forms.Form
                 byte[] salt = Convert.FromBase64String(chunkHeader.Encsalt);
                 byte[] encrypted = new byte[chunkHeader.EncLength];
                 read = input.Read(encrypted, 0, chunkHeader.EncLength);
-                position += (long)read;
+                position += read;
                 byte[] decrypted;
                 try
                 {
@@ -414,7 +410,7 @@ public sealed class MainForm : System.Windows.Forms.Form
                 }
                 output.Position = outputPosition;
                 output.Write(decrypted, 0, decrypted.Length);
-                outputPosition += (long)decrypted.Length;
+                outputPosition += decrypted.Length;
                 sha512Managed.TransformBlock(decrypted, 0, decrypted.Length, decrypted, 0);
             }
             while (position < input.Length);
