@@ -13,7 +13,7 @@ public sealed class MainForm2 : Form
 
 	private Button btnCreateLogin;
 
-	private Label lblAnything;
+	private Label lblTitle;
 
 	string titleMessage = "Select file and enter Archive Name. Enter a valid file, cancel.";
 
@@ -22,22 +22,22 @@ public sealed class MainForm2 : Form
 		InitializeComponent();
 	}
 
-	private void btn1_Click(object s, EventArgs e)
+	private void MainForm2_Load(object s, EventArgs e)
 	{
 		MessageBox.Show("WIP");
 	}
 
-	private void btn2_Click(object s, EventArgs e)
+	private void btnPassword_Click(object s, EventArgs e)
 	{
-		lblAnything.Text = titleMessage;
+		lblTitle.Text = titleMessage;
 	}
 
-	private void btn3_Click(object s, EventArgs e)
+	private void btnArchiveFolder_Click(object s, EventArgs e)
 	{
 		MessageBox.Show("WIP");
 	}
 
-	private void btn4_Click(object s, EventArgs e)
+	private void btnCreateLogin_Click(object s, EventArgs e)
 	{
 
 	}
@@ -56,7 +56,7 @@ public sealed class MainForm2 : Form
 		this.btnPassword = new System.Windows.Forms.Button();
 		this.btnArchiveFolder = new System.Windows.Forms.Button();
 		this.btnCreateLogin = new System.Windows.Forms.Button();
-		this.lblAnything = new System.Windows.Forms.Label();
+		this.lblTitle = new System.Windows.Forms.Label();
 		this.SuspendLayout();
 		// 
 		// btnPassword
@@ -67,7 +67,7 @@ public sealed class MainForm2 : Form
 		this.btnPassword.TabIndex = 0;
 		this.btnPassword.Text = "btnPassword";
 		this.btnPassword.UseVisualStyleBackColor = true;
-		this.btnPassword.Click += new System.EventHandler(btn2_Click);
+		this.btnPassword.Click += new System.EventHandler(btnPassword_Click);
 		// 
 		// btnArchiveFolder
 		// 
@@ -77,7 +77,7 @@ public sealed class MainForm2 : Form
 		this.btnArchiveFolder.TabIndex = 1;
 		this.btnArchiveFolder.Text = "btnArchiveFolder";
 		this.btnArchiveFolder.UseVisualStyleBackColor = true;
-		this.btnArchiveFolder.Click += new System.EventHandler(btn3_Click);
+		this.btnArchiveFolder.Click += new System.EventHandler(btnArchiveFolder_Click);
 		// 
 		// btnCreateLogin
 		// 
@@ -87,29 +87,29 @@ public sealed class MainForm2 : Form
 		this.btnCreateLogin.TabIndex = 2;
 		this.btnCreateLogin.Text = "btnCreateLogin";
 		this.btnCreateLogin.UseVisualStyleBackColor = true;
-		this.btnCreateLogin.Click += new System.EventHandler(btn4_Click);
+		this.btnCreateLogin.Click += new System.EventHandler(btnCreateLogin_Click);
 		// 
-		// lblAnything
+		// lblTitle
 		// 
-		this.lblAnything.AutoSize = true;
-		this.lblAnything.Location = new System.Drawing.Point(77, 13);
-		this.lblAnything.Name = "label1";
-		this.lblAnything.Size = new System.Drawing.Size(41, 12);
-		this.lblAnything.TabIndex = 3;
-		this.lblAnything.Text = "label1";
+		this.lblTitle.AutoSize = true;
+		this.lblTitle.Location = new System.Drawing.Point(77, 13);
+		this.lblTitle.Name = "label1";
+		this.lblTitle.Size = new System.Drawing.Size(41, 12);
+		this.lblTitle.TabIndex = 3;
+		this.lblTitle.Text = "label1";
 		// 
 		// FormMain
 		// 
 		this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
 		this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 		this.ClientSize = new System.Drawing.Size(284, 262);
-		this.Controls.Add(this.lblAnything);
+		this.Controls.Add(this.lblTitle);
 		this.Controls.Add(this.btnCreateLogin);
 		this.Controls.Add(this.btnArchiveFolder);
 		this.Controls.Add(this.btnPassword);
 		this.Name = "FormMain";
 		this.Text = "FormMain";
-		this.Load += new System.EventHandler(this.btn1_Click);
+		this.Load += new System.EventHandler(this.MainForm2_Load);
 		this.ResumeLayout(false);
 		this.PerformLayout();
 	}
