@@ -32,19 +32,19 @@ public sealed class SourceDialog : Form
 
 	public bool IsNewPassword;
 
-	string transMsg;
+	string language;
 
 	private System.ComponentModel.IContainer components;
 	private PictureBox pictureBox1;
 
-	ConfigData theirCode;
+	ConfigData config;
 
 	public SourceDialog()
 	{
 		InitializeComponent(); // do initialize (before processing below)
 
-		theirCode = new ConfigData();
-		transMsg = theirCode.GetLanguage();
+		config = new ConfigData();
+		language = config.GetLanguage();
 	}
 
 	private void SourceDialog_Load( object s, EventArgs e )
@@ -76,11 +76,11 @@ public sealed class SourceDialog : Form
 		long fileLength = PasswordStore.GetFileLength(hashFilePath);
 		if( fileLength > 0 )
 		{
-			label3.Text = LocalizedText.GetText( theirCode.EnterPasswordText, transMsg ); // I know the password is already there.
+			label3.Text = LocalizedText.GetText( config.EnterPasswordText, language ); // I know the password is already there.
 		}
 		else
 		{
-			label3.Text = LocalizedText.GetText( theirCode.CreatePasswordText, transMsg ); // create a password since it's a new file.
+			label3.Text = LocalizedText.GetText( config.CreatePasswordText, language ); // create a password since it's a new file.
 		}
 	}
 
@@ -89,19 +89,19 @@ public sealed class SourceDialog : Form
 		// Confirm the data.
 		if( tboxPassword.Text == null || tboxPassword.Text == string.Empty )
 		{
-			MessageBox.Show( LocalizedText.GetText( theirCode.EnterPasswordText, transMsg ) );
+			MessageBox.Show( LocalizedText.GetText( config.EnterPasswordText, language ) );
 			return;
 		}
 
 		if( tboxPasswordAgain.Text == null || tboxPasswordAgain.Text == string.Empty )
 		{
-			MessageBox.Show( LocalizedText.GetText( theirCode.ConfirmPasswordText, transMsg ) );
+			MessageBox.Show( LocalizedText.GetText( config.ConfirmPasswordText, language ) );
 			return;
 		}
 
 		if( tboxPassword.Text != tboxPasswordAgain.Text )
 		{
-			MessageBox.Show( LocalizedText.GetText( theirCode.PasswordMismatchText, transMsg ) );
+			MessageBox.Show( LocalizedText.GetText( config.PasswordMismatchText, language ) );
 			return;
 		}
 
@@ -133,7 +133,7 @@ public sealed class SourceDialog : Form
 		else // it had to be something else.
 		{
 			Accepted = false;
-			MessageBox.Show( LocalizedText.GetText( theirCode.WrongPasswordText, transMsg ) );
+			MessageBox.Show( LocalizedText.GetText( config.WrongPasswordText, language ) );
 		}
 
 	}
