@@ -47,7 +47,7 @@ public sealed class ArchiveProcessor : IDisposable
 		m_writer = writer;
 	}
 	
-	private EntryProgressHandler m_fileProcessingState;
+	private EntryProgressHandler m_progressHandler;
 
 	/// <summary>
 	/// Adds a listener for the progress events raised while entries are processed.
@@ -56,13 +56,13 @@ public sealed class ArchiveProcessor : IDisposable
 	/// list.</param>
 	public void AddProgressHandler( EntryProgressHandler handler)
 	{
-		EntryProgressHandler oldHandler = m_fileProcessingState;
+		EntryProgressHandler oldHandler = m_progressHandler;
 		EntryProgressHandler assumed;
 		do
 		{
 			assumed = oldHandler;
 			EntryProgressHandler newHandler = (EntryProgressHandler) System.Delegate.Combine(assumed, handler);
-			oldHandler = System.Threading.Interlocked.CompareExchange(ref m_fileProcessingState, newHandler, assumed);
+			oldHandler = System.Threading.Interlocked.CompareExchange(ref m_progressHandler, newHandler, assumed);
 		} while (oldHandler != assumed);
 	}
 	
@@ -73,13 +73,13 @@ public sealed class ArchiveProcessor : IDisposable
 	/// from the listeners list.</param>
 	public void RemoveProgressHandler( EntryProgressHandler handler)
 	{
-		EntryProgressHandler oldHandler = m_fileProcessingState;
+		EntryProgressHandler oldHandler = m_progressHandler;
 		EntryProgressHandler assumed;
 		do
 		{
 			assumed = oldHandler;
 			EntryProgressHandler newHandler = (EntryProgressHandler) System.Delegate.Remove(assumed, handler);
-			oldHandler = System.Threading.Interlocked.CompareExchange(ref m_fileProcessingState, newHandler, assumed);
+			oldHandler = System.Threading.Interlocked.CompareExchange(ref m_progressHandler, newHandler, assumed);
 		} while (oldHandler != assumed);
 	}
 	
@@ -93,7 +93,7 @@ public sealed class ArchiveProcessor : IDisposable
 	/// if there is one</param>
 	protected void OnProgress( ArchiveEntry entry, string message)
 	{
-		EntryProgressHandler handler = m_fileProcessingState;
+		EntryProgressHandler handler = m_progressHandler;
 		if (null != handler)
 		{
 			handler(this, entry, message);
@@ -160,11 +160,11 @@ public sealed class ArchiveProcessor : IDisposable
 			throw new System.ArgumentNullException(ResourceStrings.GetString(551100909));
 		}
 		
-		ArchiveWriter defStream = stream as ArchiveWriter;
+		ArchiveWriter writer = stream as ArchiveWriter;
 		ArchiveProcessor processor;
-		if ( defStream != null )
+		if ( writer != null )
 		{
-			processor = new ArchiveProcessor( defStream );
+			processor = new ArchiveProcessor( writer );
 		}
 		else
 		{
@@ -440,7 +440,7 @@ public sealed class ArchiveProcessor : IDisposable
 	/// <summary>
 	/// This method reads every entry from the stream and raises a progress event for each.
 	/// </summary>
-	public void ExtractAll()
+	public void ListEntries()
 	{
 		if ( disposed == true )
 		{
@@ -483,7 +483,7 @@ public sealed class ArchiveProcessor : IDisposable
 			}
 		
 			// Go for the files.
-			ArchiveExtractEntry(destination, entry);
+			ExtractEntry(destination, entry);
 		}
 	}
 	
@@ -492,7 +492,7 @@ public sealed class ArchiveProcessor : IDisposable
 	/// </summary>
 	/// <param name="destination">string</param>
 	/// <param name="entry">ArchiveEntry</param>
-	private void ArchiveExtractEntry( string destination,  ArchiveEntry entry)
+	private void ExtractEntry( string destination,  ArchiveEntry entry)
 	{
 		OnProgress(entry, null);
 
@@ -552,10 +552,10 @@ public sealed class ArchiveProcessor : IDisposable
 				doStripCRs = !IsBinaryData(buffer, amountRead);
 			}
 			
-			System.IO.StreamWriter outBox = null;
+			System.IO.StreamWriter lineWriter = null;
 			if ( doStripCRs == true )
 			{
-				outBox = new System.IO.StreamWriter(output);
+				lineWriter = new System.IO.StreamWriter(output);
 			}
 		
 			while (true)
@@ -576,13 +576,13 @@ public sealed class ArchiveProcessor : IDisposable
 						{
 							int end = ( i > start && buffer[i - 1] == 0x0d /*'\r'*/ ) ? i - 1 : i;
 							string temp = System.Text.Encoding.ASCII.GetString(buffer, start, end - start);
-							outBox.WriteLine(temp);
+							lineWriter.WriteLine(temp);
 							start = i + 1;
 						}
 					}
 					if ( start < amountRead )
 					{
-						outBox.Write(System.Text.Encoding.ASCII.GetString(buffer, start, amountRead - start));
+						lineWriter.Write(System.Text.Encoding.ASCII.GetString(buffer, start, amountRead - start));
 					}
 				}
 				else
@@ -596,7 +596,7 @@ public sealed class ArchiveProcessor : IDisposable
 			// Close it out.
 			if ( true == doStripCRs)
 			{
-				outBox.Close();
+				lineWriter.Close();
 			}
 			else
 			{
@@ -628,7 +628,7 @@ public sealed class ArchiveProcessor : IDisposable
 			{
 				ProgressTracker.Begin( entry.GetSize(), entry.GetOwner(), entry.GetFlags(), entry.GetComment() );
 			}
-			ArchiveExtractEntry(entry, recursive);
+			WriteEntryCore(entry, recursive);
 		}
 		finally
 		{
@@ -645,9 +645,9 @@ public sealed class ArchiveProcessor : IDisposable
 	/// </summary>
 	/// <param name="entry">ArchiveEntry The entry that's being written.</param>
 	/// <param name="recursive">bool True to write the children of directory entries.</param>
-	private void ArchiveExtractEntry( ArchiveEntry entry, bool recursive)
+	private void WriteEntryCore( ArchiveEntry entry, bool recursive)
 	{
-		string compressedFile = null;
+		string tempFile = null;
 		string fileName = entry.GetSourcePath();
 		
 		// Make a new entry for the output stream.
@@ -666,11 +666,11 @@ public sealed class ArchiveProcessor : IDisposable
 		// Check to see if it's a text file.
 		if ( true == m_convertLineEndings && false == outEntry.IsDirectory() && false == IsBinaryFile(fileName) )
 		{
-			compressedFile = System.IO.Path.GetTempFileName();
+			tempFile = System.IO.Path.GetTempFileName();
 			
 			using ( StreamReader sr = System.IO.File.OpenText(fileName) )
 			{
-				using ( Stream sw = System.IO.File.Create( compressedFile ) )
+				using ( Stream sw = System.IO.File.Create( tempFile ) )
 				{
 					while (true)
 					{
@@ -690,8 +690,8 @@ public sealed class ArchiveProcessor : IDisposable
 				}
 			}
 			
-			outEntry.SetSize( new FileInfo( compressedFile ).Length );
-			fileName = compressedFile;
+			outEntry.SetSize( new FileInfo( tempFile ).Length );
+			fileName = tempFile;
 		}
 		
 		// Check for a root stripping operation.
@@ -728,7 +728,7 @@ public sealed class ArchiveProcessor : IDisposable
 				ArchiveEntry[] entries = outEntry.GetChildren();
 				for (int i = 0; i < entries.Length; i++)
 				{
-					ArchiveExtractEntry(entries[i], recursive);
+					WriteEntryCore(entries[i], recursive);
 				}
 			}
 		}
@@ -751,9 +751,9 @@ public sealed class ArchiveProcessor : IDisposable
 			}
 			
 			// Clean up any temporary file we made.
-			if ( null != compressedFile && 0 < compressedFile.Length )
+			if ( null != tempFile && 0 < tempFile.Length )
 			{
-				File.Delete( compressedFile );
+				File.Delete( tempFile );
 			}
 			
 			// remember to clean up.
@@ -860,11 +860,11 @@ public sealed class ArchiveProcessor : IDisposable
 	/// <returns></returns>
 	private static bool IsBinaryFile( string path)
 	{
-		using (System.IO.FileStream stream0 = System.IO.File.OpenRead(path))
+		using (System.IO.FileStream stream = System.IO.File.OpenRead(path))
 		{
-			int amountToRead = Math.Min(4 * 1024, (int)stream0.Length);
+			int amountToRead = Math.Min(4 * 1024, (int)stream.Length);
 			byte[] buffer = new byte[amountToRead];
-			return IsBinaryData(buffer, stream0.Read(buffer, 0, amountToRead));
+			return IsBinaryData(buffer, stream.Read(buffer, 0, amountToRead));
 		}
 	}
 

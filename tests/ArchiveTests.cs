@@ -41,7 +41,7 @@ public sealed class ArchiveTests : ProgramTest
     public void LineEndingsAreConvertedForTextOnlyAndNamesStripped()
     {
         Write("a.tar", processor => { processor.SetConvertLineEndings(true); processor.SetStripPrefix("in"); }, ArchiveEntry.FromPath(Path.Combine("in", "folder")));
-        List<string> names = Read("a.tar", processor => processor.ExtractAll()).Select(line => line.Split(' ')[0]).ToList();
+        List<string> names = Read("a.tar", processor => processor.ListEntries()).Select(line => line.Split(' ')[0]).ToList();
         Assert.Equal(new[] { "folder", "folder/inner", "folder/inner/binary.dat", "folder/text.txt" }, names.OrderBy(name => name, System.StringComparer.Ordinal));
         Read("a.tar", processor => { processor.SetTextConversion(true); processor.ExtractTo("out"); });
         Assert.Equal("a\nb\n", File.ReadAllText(Path.Combine("out", "folder", "text.txt")));
@@ -58,9 +58,9 @@ public sealed class ArchiveTests : ProgramTest
         folder.SetOwner("keeper");
         folder.SetComment("kept");
         Write("a.tar", processor => { }, folder);
-        Assert.All(Read("a.tar", processor => processor.ExtractAll()), line => Assert.EndsWith(" keeper kept", line));
+        Assert.All(Read("a.tar", processor => processor.ListEntries()), line => Assert.EndsWith(" keeper kept", line));
         Write("b.tar", processor => processor.SetOverride(6, "other", 420, "note"), ArchiveEntry.FromPath(Path.Combine("in", "folder", "text.txt")));
-        Assert.EndsWith(" other note", Assert.Single(Read("b.tar", processor => processor.ExtractAll())));
+        Assert.EndsWith(" other note", Assert.Single(Read("b.tar", processor => processor.ListEntries())));
     }
 
     [Fact]
