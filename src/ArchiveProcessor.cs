@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ICSharpCode.SharpZipLib.Tar;
 
 /// <summary>
 /// This class reads entries out of an archive reader or writes entries into an archive writer.
@@ -21,7 +22,7 @@ public sealed class ArchiveProcessor : IDisposable
 	private string m_overrideName = string.Empty;
 	private string m_overrideComment = string.Empty;
 
-	protected ArchiveProcessor()
+	private ArchiveProcessor()
 	{
 	}
 	
@@ -29,7 +30,7 @@ public sealed class ArchiveProcessor : IDisposable
 	/// Constructor which accepts an archive reader.
 	/// </summary>
 	/// <param name="reader">ArchiveReader This is the stream the entries are read from.</param>
-	protected ArchiveProcessor(ArchiveReader reader)
+	private ArchiveProcessor(ArchiveReader reader)
 	{
 		if ( null == reader )
 			throw new System.ArgumentNullException(ResourceStrings.GetString(551104414));
@@ -40,7 +41,7 @@ public sealed class ArchiveProcessor : IDisposable
 	/// Constructor which accepts an archive writer.
 	/// </summary>
 	/// <param name="writer">ArchiveWriter This is the stream the entries are written to.</param>
-	protected ArchiveProcessor(ArchiveWriter writer)
+	private ArchiveProcessor(ArchiveWriter writer)
 	{
 		if ( null == writer )
 			throw new System.ArgumentNullException(ResourceStrings.GetString(551104414));
@@ -91,7 +92,7 @@ public sealed class ArchiveProcessor : IDisposable
 	/// the receivers of the event.</param>
 	/// <param name="message">string This is an error message to display
 	/// if there is one</param>
-	protected void OnProgress( ArchiveEntry entry, string message)
+	private void OnProgress( ArchiveEntry entry, string message)
 	{
 		EntryProgressHandler handler = m_progressHandler;
 		if (null != handler)
@@ -121,7 +122,7 @@ public sealed class ArchiveProcessor : IDisposable
 		}
 		else
 		{
-			processor = OpenReader(stream, 20);
+			processor = OpenReader(stream, TarBuffer.DefaultBlockFactor);
 		}
 		
 		return processor;
@@ -168,7 +169,7 @@ public sealed class ArchiveProcessor : IDisposable
 		}
 		else
 		{
-			processor = OpenWriter(stream, 20);
+			processor = OpenWriter(stream, TarBuffer.DefaultBlockFactor);
 		}
 		
 		return processor;
@@ -508,7 +509,7 @@ public sealed class ArchiveProcessor : IDisposable
 		string pathToUnzipTo = System.IO.Path.Combine( destination , fileToUnzipTo);
 		if ( false == IsInsideFolder(destination, pathToUnzipTo) )
 		{
-			throw new ArchiveException( "Entry name points outside the destination folder: " + entry.GetName(), (System.Exception) null);
+			throw new ArchiveException( "Entry name points outside the destination folder: " + entry.GetName(), null);
 		}
 		
 		// Check for and create a directory if needed.
@@ -771,11 +772,11 @@ public sealed class ArchiveProcessor : IDisposable
 	}
 
 	/// <summary>
-	/// This method is the internal, protected implementation used by
+	/// This method is the private implementation used by
 	/// the public interface for this class.
 	/// </summary>
 	/// <param name="disposing">bool</param>
-	protected void ReleaseResources( bool disposing)
+	private void ReleaseResources( bool disposing)
 	{
 		if ( false == disposed )
 		{
@@ -879,7 +880,7 @@ public sealed class ArchiveProcessor : IDisposable
 		for (int i = 0; i < Math.Min(4 * 1024, totalRead); i++)
 		{
 			byte sample = buffer[i];
-			if ( sample < (byte)0x08 || ( sample > (byte)0x0D && sample < (byte)0x20 ) || sample == (byte)0xFF)
+			if ( sample < 0x08 || ( sample > 0x0D && sample < 0x20 ) || sample == 0xFF)
 			{
 				return true;
 			}
